@@ -79,6 +79,8 @@ namespace dalralin
       [InlineData("print-srm-installpath", @"Software\EvteTo, Inc.\VMware Site Recovery Manager")]
       public void InstallPathCommandsPrintTheirKeysInstallPath(string command, string keyPath)
       {
+         Registry.LocalMachine.DeleteSubKeyTree(keyPath, false);
+         Assert.Equal((0, Environment.NewLine), Run(null, command));
          Registry.LocalMachine.CreateSubKey(keyPath).SetValue("InstallPath", @"D:\" + command);
          Assert.Equal((0, @"D:\" + command + Environment.NewLine), Run(null, command));
       }
@@ -147,6 +149,13 @@ namespace dalralin
             gzip.Write(data, 0, data.Length);
          }
          Assert.Equal((0, ""), Run(null, "decompress", src, dest));
+         Assert.Equal(data, File.ReadAllBytes(dest));
+
+         // Another reader still holds the source open.
+         using (File.OpenRead(src)) {
+            File.Delete(dest);
+            Assert.Equal((0, ""), Run(null, "decompress", src, dest));
+         }
          Assert.Equal(data, File.ReadAllBytes(dest));
 
          File.Delete(src);

@@ -13,7 +13,7 @@ namespace dalralin
          }
          
          int cnt;
-         FileStream astreamZIP = File.Open(srcFile, FileMode.Open);
+         FileStream astreamZIP = File.OpenRead(srcFile);
          FileStream astreamUNZIPPED = File.Create(destFile);
          GZipStream UnzippingStr = new GZipStream(astreamZIP, CompressionMode.Decompress);
 

@@ -62,7 +62,7 @@ namespace dalralin
       {
          string kval;
          
-         if ( ( kval = (string) regKey.GetValue(valueName)) == null) {
+         if ( regKey == null || ( kval = (string) regKey.GetValue(valueName)) == null) {
             return "";
          }
          return kval;

@@ -48,7 +48,7 @@ namespace dalralin {
             }
 
             if( args[0].IndexOf(EvtetoRegUtil.STR_CMD_PRINT_REGISTRY_ALL) == 0) {
-               EvtetoRegUtil.PrintVMWRegValues();
+               return EvtetoRegUtil.PrintVMWRegValues();
             } else if( args[0].IndexOf(EvtetoRegUtil.STR_CMD_PRINT_VC_INSTPATH) == 0) {
                RegistryKey regKey = Registry.LocalMachine.OpenSubKey(
                   EvtetoRegUtil.EVTETO_ROOTKEY_VC_PATH);         
