@@ -13,18 +13,18 @@ namespace dalralin
          }
          
          int cnt;
-         FileStream astreamZIP = File.OpenRead(srcFile);
-         FileStream astreamUNZIPPED = File.Create(destFile);
-         GZipStream UnzippingStr = new GZipStream(astreamZIP, CompressionMode.Decompress);
+         FileStream zippedStream = File.OpenRead(srcFile);
+         FileStream unzippedStream = File.Create(destFile);
+         GZipStream unzipStream = new GZipStream(zippedStream, CompressionMode.Decompress);
 
          byte[] buffer = new byte [262144];
-         while( (cnt = UnzippingStr.Read(buffer, 0, buffer.Length)) != 0) {
-            astreamUNZIPPED.Write(buffer, 0, cnt);
+         while( (cnt = unzipStream.Read(buffer, 0, buffer.Length)) != 0) {
+            unzippedStream.Write(buffer, 0, cnt);
          }
 
-         UnzippingStr.Close();
-         astreamZIP.Close();
-         astreamUNZIPPED.Close();
+         unzipStream.Close();
+         zippedStream.Close();
+         unzippedStream.Close();
       }
    }
 }
