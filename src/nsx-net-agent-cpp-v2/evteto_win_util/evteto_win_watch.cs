@@ -18,27 +18,27 @@ namespace dalralin
          FileSystemWatcher watcher = new FileSystemWatcher(dirName);
          string[] exitStringsArray = exitStrings.Split(',');
          string input;
-         bool waitForExit = false;
+         bool exitRequested = false;
 
          // Watch for newly created log files.
          watcher.NotifyFilter = NotifyFilters.FileName;
          watcher.Filter = "*.log";
 
          // Add event handlers.
-         watcher.Created += new FileSystemEventHandler(OnChanged);
+         watcher.Created += new FileSystemEventHandler(OnCreated);
 
          // Begin watching.
          watcher.EnableRaisingEvents = true;
 
          // Keep watching until the invoker sends one of the exit strings.
-         while( !waitForExit) {
+         while( !exitRequested) {
             input = Console.ReadLine();
             if( input == null) {
                break;
             }
             foreach (string exitStr in exitStringsArray) {
                if( String.Compare(exitStr, input) == 0) {
-                  waitForExit = true;
+                  exitRequested = true;
                   break;
                }
             }
@@ -48,7 +48,7 @@ namespace dalralin
       }
 
       // Define the event handler.
-      private static void OnChanged(object source, FileSystemEventArgs e)
+      private static void OnCreated(object source, FileSystemEventArgs e)
       {
          // Print the name of each newly created file.
          Console.WriteLine(e.Name);
