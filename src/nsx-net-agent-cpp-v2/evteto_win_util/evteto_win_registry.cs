@@ -71,8 +71,7 @@ namespace dalralin
       
       public static void PrintKeyValue(RegistryKey regKey, string valueName)
       {
-         string kval = GetKeyValue(regKey, valueName);
-         Console.WriteLine(kval);  
+         Console.WriteLine(GetKeyValue(regKey, valueName));
       }
       
       public static int PrintVMWRegValues()
